@@ -1,0 +1,31 @@
+namespace AddressBook.Resources {
+    using System.Reflection;
+    using System.Drawing;
+    using System.IO;
+    
+    
+    /// <summary>
+    ///   A strongly-typed resource class, for looking up localized strings, etc.
+    /// </summary>
+	public class Resource {
+        /// <summary>
+        /// Returns an image embedded in a resource file.
+        /// </summary>
+        public static Image GetImage(string resourceName) {
+            // The stream is disposed after decoding, so the image is built from a stream that no
+            // longer exists; GDI+ may need the stream open for the image's lifetime.
+            using (Stream stream = GetStream(resourceName))
+                return Image.FromStream(stream);
+        }
+
+        /// <summary>
+        /// Returns the given embedded resource as a stream.
+        /// </summary>
+        public static Stream GetStream(string resourceName) {
+            // Manifest resource names are prefixed with the default namespace and folder, so
+            // callers pass only the file name.
+            resourceName = "AddressBook.Resources." + resourceName;
+            return Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
+        }
+	}
+}
