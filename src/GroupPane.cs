@@ -42,7 +42,6 @@ namespace AddressBook
             };
             model.TagRemoved += delegate(Tag group)
             {
-                // Assumes every removed tag has an item; if one is missing this throws.
                 FindItemForTag(group).Remove();
             };
             model.SelectedTagChanged += delegate(Tag tag)

@@ -96,7 +96,7 @@ namespace AddressBook {
 
             model.SelectedCardChanged += delegate(VCard card) {
 				ListViewItem item = FindItemForTag(card);
-			    if (!item.Selected) {
+			    if (item != null && !item.Selected) {
 			        foreach(ListViewItem i2 in ListView.SelectedItems) i2.Selected = false;
 			        item.Selected = true;
 			        item.EnsureVisible();

@@ -89,7 +89,7 @@ namespace AddressBook.Models
                 card.Tags = card.Tags.Remove(tag);
                 Save(card);
             }
-            tags.Remove(tag);
+            if (!tags.Remove(tag)) return;
             if (tag == SelectedTag) SelectedTag = tags[tags.Count - 1];
             if (TagRemoved != null) TagRemoved(tag);
         }
