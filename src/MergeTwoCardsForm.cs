@@ -59,7 +59,8 @@ namespace AddressBook
         {
             if (value is byte[]) return "(photo)";
             Address address = value as Address;
-            return address != null ? address.Format().Replace("\n", " ") : Convert.ToString(value);
+            if (address == null) return Convert.ToString(value);
+            return address.IsEmpty() ? "" : address.Format().Replace("\n", " ");
         }
 
         /// <summary>
@@ -83,8 +84,6 @@ namespace AddressBook
                 bool conflict = merge.Status(field) == MergeStatus.CONFLICT;
                 RadioButton left = Side(merge, field, MergeStatus.LEFT, merge.Left(field), 104, conflict);
                 RadioButton right = Side(merge, field, MergeStatus.RIGHT, merge.Right(field), 312, conflict);
-                left.Checked = merge.Status(field) != MergeStatus.RIGHT;
-                right.Checked = !left.Checked;
                 Controls.AddRange(new Control[] { statusBox, label, left, right });
             }
 
@@ -94,6 +93,7 @@ namespace AddressBook
                 button.Text = Display(value);
                 button.Bounds = new Rectangle(x, 0, 204, 22);
                 button.Enabled = enabled;
+                button.Checked = (merge.Status(field) == MergeStatus.RIGHT) == (side == MergeStatus.RIGHT);
                 button.CheckedChanged += delegate
                 {
                     if (!button.Checked || !enabled) return;

@@ -165,6 +165,7 @@ namespace AddressBook.PictureEditor
 			this.chooseButton.Size = new System.Drawing.Size(75, 23);
 			this.chooseButton.TabIndex = 2;
 			this.chooseButton.Text = "Choose...";
+			this.chooseButton.Click += new System.EventHandler(this.chooseButton_Click);
 			// 
 			// canvas
 			// 
@@ -197,6 +198,13 @@ namespace AddressBook.PictureEditor
 
 		}
 		#endregion
+
+		private void chooseButton_Click(object sender, EventArgs e) {
+			using (var dialog = new OpenFileDialog()) {
+				dialog.Filter = "Images|*.jpg;*.gif;*.bmp;*.png";
+				if (dialog.ShowDialog() == DialogResult.OK) Image = Image.FromFile(dialog.FileName);
+			}
+		}
 
 		private void okButton_Click(object sender, EventArgs e) {
 			// Setting DialogResult closes the modal dialog with OK. Cancel closes it through the
