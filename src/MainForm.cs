@@ -109,9 +109,10 @@ namespace AddressBook
 			ThreadExceptionHandler.Register();
 			base.OnLoad(e);
 			// The model loads on a separate thread so the window can show before loading finishes;
-			// Load receives this form.
+			// Load receives this form. The thread starts from the message loop: under Mono, Invoke
+			// from another thread is marshalled only once OnLoad has returned.
 			Thread th = new Thread(new ThreadStart(() => model.Load(this)));
-			th.Start();
+			BeginInvoke(new MethodInvoker(th.Start));
 			// The size is set after base.OnLoad, replacing the designer ClientSize.
 			Size = new Size(716, 600);
 		}

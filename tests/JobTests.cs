@@ -12,7 +12,7 @@ namespace AddressBook.Tests
     /// </summary>
     public class JobTests
     {
-        const string John = "John Smith|TEL;type=WORK:555-1234|CATEGORY:Friends,Work";
+        const string John = "John Smith|TEL;type=WORK:555-1234|BDAY:1980-05-12|CATEGORY:Friends,Work";
         const string Jane = "Jane Doe|CATEGORY:Friends|NOTE:Met at the fair";
 
         [Fact]
@@ -317,22 +317,58 @@ namespace AddressBook.Tests
         {
             using (Ui ui = new Ui(John).Open())
             {
+                string afterEdit = null;
                 Ui.OnModal(form =>
                 {
                     DataGridView grid = Ui.Get<DataGridView>(form, "grid");
                     grid.CurrentCell = grid.Rows[0].Cells["MSN"];
                     grid.CurrentCell.Value = "john@msn";
+                    afterEdit = ui.Text("John Smith.vcf");
                     Ui.Call(form, "InsertRow");
-                    grid.CurrentCell = grid.Rows[1].Cells["First"];
-                    grid.CurrentCell.Value = "Ann";
+                    grid.Rows[1].Cells["First"].Value = "Ann";
                     grid.CurrentCell = grid.Rows[0].Cells["First"];
                     Ui.Call(form, "DeleteRow");
                     form.Close();
                 });
                 ui.Menu("&View", "&Table View");
 
+                Assert.Contains("X-MSN:john@msn", afterEdit);
                 Assert.Equal(new[] { "Ann.vcf" }, ui.Files());
                 Assert.Equal(new[] { "Ann" }, Ui.Items(ui.Names));
+            }
+        }
+
+        [Fact]
+        public void TheTableGridSortsPastesClearsAndHidesColumns()
+        {
+            using (Ui ui = new Ui(John, Jane).Open())
+            {
+                Ui.OnModal(form =>
+                {
+                    DataGridView grid = Ui.Get<DataGridView>(form, "grid");
+                    grid.Sort(grid.Columns["First"], System.ComponentModel.ListSortDirection.Descending);
+                    Assert.Equal("John", grid.Rows[0].Cells["First"].Value);
+
+                    grid.CurrentCell = grid.Rows[0].Cells["Yahoo"];
+                    Clipboard.SetText("y1\tm1\r\ny2\tm2", TextDataFormat.CommaSeparatedValue);
+                    Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.V));
+                    grid.CurrentCell = grid.Rows[1].Cells["Yahoo"];
+                    Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Delete));
+
+                    grid.CurrentCell = grid.Rows[0].Cells["First"];
+                    ToolStripMenuItem view = (ToolStripMenuItem)Ui.Get<MenuStrip>(form, "mainMenu").Items[1];
+                    view.DropDownItems[0].PerformClick();
+                    Assert.False(grid.Columns["First"].Visible);
+                    view.DropDownItems[1].PerformClick();
+                    Assert.True(grid.Columns["First"].Visible);
+                    form.Close();
+                });
+                ui.Menu("&View", "&Table View");
+
+                Assert.Contains("X-YAHOO:y1", ui.Text("John Smith.vcf"));
+                Assert.Contains("X-MSN:m1", ui.Text("John Smith.vcf"));
+                Assert.Contains("X-MSN:m2", ui.Text("Jane Doe.vcf"));
+                Assert.DoesNotContain("X-YAHOO", ui.Text("Jane Doe.vcf"));
             }
         }
 

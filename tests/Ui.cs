@@ -44,7 +44,7 @@ namespace AddressBook.Tests
             Form = new MainForm(Model);
             Form.Show();
             // The window loads the cards on a thread of its own, as the program starts it.
-            for (int i = 0; i < 500 && Model.AllCards().Count < Files().Length; i++)
+            for (int i = 0; i < 500 && (i < 20 || Model.AllCards().Count < Files().Length); i++)
             {
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(10);

@@ -45,6 +45,8 @@ namespace AddressBook.TableEditor {
 			// AllowNew lets InsertRow call the overridden AddNew on the source.
 			source.AllowNew = true;
 			grid.DataSource = source;
+			// A changed cell saves its card at once; Mono's BindingSource does not report it.
+			grid.CellValueChanged += delegate(object sender, DataGridViewCellEventArgs e) { model.Save(source.List[e.RowIndex].Card); };
 
 			SetupMenu();
 		}
