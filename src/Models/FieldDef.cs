@@ -24,11 +24,8 @@ namespace AddressBook.Models
         public static FieldDef Get(string name, params string[] parameters)
         {
             string key = name + ";" + string.Join(";", parameters);
-            lock (defs)
-            {
-                if (!defs.ContainsKey(key)) defs[key] = new FieldDef(name, parameters);
-                return defs[key];
-            }
+            if (!defs.ContainsKey(key)) defs[key] = new FieldDef(name, parameters);
+            return defs[key];
         }
  
         public string Name
