@@ -53,7 +53,7 @@ namespace AddressBook
             {
                 // The check prevents an endless loop with SelectedTagChanged, which selects the
                 // item again.
-                if (!model.SelectedTag.Equals(e.Item.Tag))
+                if (e.IsSelected && !model.SelectedTag.Equals(e.Item.Tag))
                     model.SelectedTag = (Tag)e.Item.Tag;
             };
             renameGroup = delegate

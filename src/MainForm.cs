@@ -133,26 +133,26 @@ namespace AddressBook
 			menuStrip.Items.AddRange(new ToolStripMenuItem[]{
 			                         	new ToolStripMenuItem("&File", null,
 			              			     new ToolStripItem[]{
-			                                     	new ToolStripMenuItem("New &Card", null, newCardAction, Keys.N | Keys.Control),
-			                                     	new ToolStripMenuItem("New &Tag", null, newGroupAction, Keys.N | Keys.Control | Keys.Shift),
+			                                     	new ToolStripMenuItem("New &Card", null, newCardAction) { ShortcutKeys = Keys.N | Keys.Control },
+			                                     	new ToolStripMenuItem("New &Tag", null, newGroupAction) { ShortcutKeys = Keys.N | Keys.Control | Keys.Shift },
 			                                     	new ToolStripSeparator(),
-			                                     	new ToolStripMenuItem("E&xit", null, (a, b) => { System.Windows.Forms.Application.Exit(); }, Keys.Alt | Keys.F4)
+			                                     	new ToolStripMenuItem("E&xit", null, (a, b) => { System.Windows.Forms.Application.Exit(); }) { ShortcutKeys = Keys.Alt | Keys.F4 }
 			                                     }),
 			                             	new ToolStripMenuItem("&Edit", null, new ToolStripItem[] {
 			                                     	new ToolStripMenuItem("&Delete Tag", null, groupPane.deleteGroup),
 			                                     	new ToolStripSeparator(), 
 			                                     	new ToolStripMenuItem("&Rename Tag", null, groupPane.renameGroup),
-			                                     	new ToolStripMenuItem("&Edit Card", null, editCardAction, Keys.Control | Keys.L),
+			                                     	new ToolStripMenuItem("&Edit Card", null, editCardAction) { ShortcutKeys = Keys.Control | Keys.L },
 			                                     }),
 			                             	new ToolStripMenuItem("&View", null, new ToolStripItem[] {
-			                                     	new ToolStripMenuItem("&Cards and Columns", null, viewCardAndColumnsAction, Keys.Control | Keys.D1),
-			                                     	new ToolStripMenuItem("Card &Only", null, viewCardOnlyAction, Keys.Control | Keys.D2),
-			                                     	new ToolStripMenuItem("&Table View", null, viewTableViewAction, Keys.Control | Keys.T),
+			                                     	new ToolStripMenuItem("&Cards and Columns", null, viewCardAndColumnsAction) { ShortcutKeys = Keys.Control | Keys.D1 },
+			                                     	new ToolStripMenuItem("Card &Only", null, viewCardOnlyAction) { ShortcutKeys = Keys.Control | Keys.D2 },
+			                                     	new ToolStripMenuItem("&Table View", null, viewTableViewAction) { ShortcutKeys = Keys.Control | Keys.T },
 			                                     }),
 			                             	new ToolStripMenuItem("&Card", null, new ToolStripItem[] {
-			                                     	new ToolStripMenuItem("&Next Card", null, namePane.nextCardAction, Keys.Control | Keys.RButton | Keys.MButton | Keys.LButton | Keys.Space),
-			                                     	new ToolStripMenuItem("&Previous Card", null, namePane.previousCardAction, Keys.Control | Keys.MButton | Keys.LButton | Keys.Space),
-			                                     	new ToolStripMenuItem("&Delete Card", null, namePane.deleteCardAction, Keys.Shift | Keys.RButton | Keys.MButton | Keys.Space | Keys.Back),
+			                                     	new ToolStripMenuItem("&Next Card", null, namePane.nextCardAction) { ShortcutKeys = Keys.Control | Keys.RButton | Keys.MButton | Keys.LButton | Keys.Space },
+			                                     	new ToolStripMenuItem("&Previous Card", null, namePane.previousCardAction) { ShortcutKeys = Keys.Control | Keys.MButton | Keys.LButton | Keys.Space },
+			                                     	new ToolStripMenuItem("&Delete Card", null, namePane.deleteCardAction) { ShortcutKeys = Keys.Shift | Keys.RButton | Keys.MButton | Keys.Space | Keys.Back },
 			                                     	new ToolStripMenuItem("Remove &From Tag", null, namePane.removeFromGroupAction),
 			                                     }),
 			                             	new ToolStripMenuItem("&Help", null, new ToolStripItem[]{

@@ -95,7 +95,6 @@ namespace AddressBook.Tests
             {
                 ui.SelectTag("All");
                 ui.Key(Keys.N | Keys.Control);
-                ui.Menu("&File", "New &Card");
                 Type(ui, VCard.FIRST_NAME, "Ada");
                 ui.Key(Keys.Return);
 
@@ -152,8 +151,9 @@ namespace AddressBook.Tests
         [Fact]
         public void ANewTagIsAskedForAddedAndSelected()
         {
-            using (Ui ui = new Ui(John).Open())
+            using (Ui ui = new Ui(John, Jane).Open())
             {
+                ui.SelectTag("All");
                 Ui.Answer(null);
                 ui.Get<Button>("addGroupButton").PerformClick();
                 Ui.Answer(" ");
@@ -165,6 +165,11 @@ namespace AddressBook.Tests
                 Assert.Equal(new[] { "All", "Family", "Friends", "Work" }, Ui.Items(ui.Tags));
                 Assert.Equal("Family", ui.Model.SelectedTag.Name);
                 Assert.True(ui.Tags.ListView.Items[3].Selected);
+
+                ui.SelectTag("Work");
+                Assert.Equal(new[] { "John Smith" }, Ui.Items(ui.Names));
+                ui.SelectTag("All");
+                Assert.Equal(new[] { "Jane Doe", "John Smith" }, Ui.Items(ui.Names));
             }
         }
 

@@ -92,16 +92,19 @@ namespace AddressBook.Tests
         [Fact]
         public void TheCacheServesItsEntriesUntilTheCardFileIsNewer()
         {
-            using (Ui ui = new Ui("John Smith", "Jane Doe").Open())
+            using (Ui ui = new Ui("John Smith|CATEGORY:Work", "Jane Doe|CATEGORY:Work").Open())
             {
                 ui.Form.Dispose();
                 string cache = Path.Combine(ui.Folder, "cache", "cachedEntries.txt");
                 DateTime cached = File.GetLastWriteTime(cache);
                 Rewrite(Path.Combine(ui.Folder, "John Smith.vcf"), "Smith", "Smythe", cached.AddMinutes(-1));
+                Rewrite(Path.Combine(ui.Folder, "John Smith.vcf"), "Work", "Home", cached.AddMinutes(-1));
                 Rewrite(Path.Combine(ui.Folder, "Jane Doe.vcf"), "Doe", "Dough", cached.AddMinutes(1));
+                Rewrite(Path.Combine(ui.Folder, "Jane Doe.vcf"), "Work", "Family", cached.AddMinutes(1));
 
                 ui.Open();
                 Assert.Equal(new[] { "Jane Dough", "John Smith" }, Ui.Items(ui.Names));
+                Assert.Equal(new[] { "All", "Family", "Work" }, Ui.Items(ui.Tags));
             }
         }
 

@@ -125,9 +125,13 @@ namespace AddressBook.Tests
             }
         }
 
+        /// <summary>
+        /// Presses a key as it reaches the window: menu shortcuts first, then the form's KeyDown.
+        /// </summary>
         public void Key(Keys key)
         {
-            Call(Form, "OnKeyDown", new KeyEventArgs(key));
+            object[] args = { Message.Create(Form.Handle, 0x100, (IntPtr)(key & Keys.KeyCode), IntPtr.Zero), key };
+            if (!(bool)Call(Form, "ProcessCmdKey", args)) Call(Form, "OnKeyDown", new KeyEventArgs(key));
         }
 
         /// <summary>

@@ -148,7 +148,7 @@ namespace AddressBook.Models {
 			var entry = cachedCards[Key(card)];
 			// Entries built during this run are never re-checked against the card file.
 			if (entry.readFromDisk && IsCardNewerThanCache(card)) UpdateCache(card);
-            return entry;
+            return cachedCards[Key(card)];
         }
 	}
 }

@@ -54,13 +54,13 @@ namespace AddressBook.TableEditor {
 		void SetupMenu() {			
 			// Edit
 			mainMenu.Items.Add(new ToolStripMenuItem("&Edit", null, new ToolStripItem[] {
-				new ToolStripMenuItem("&Insert Row", null, delegate { InsertRow();}, Keys.Alt | Keys.Insert),
-				new ToolStripMenuItem("&Delete Row", null, delegate { DeleteRow();}, Keys.Shift | Keys.Delete),
+				new ToolStripMenuItem("&Insert Row", null, delegate { InsertRow();}) { ShortcutKeys = Keys.Alt | Keys.Insert },
+				new ToolStripMenuItem("&Delete Row", null, delegate { DeleteRow();}) { ShortcutKeys = Keys.Shift | Keys.Delete },
 			}));
 
 			mainMenu.Items.Add(new ToolStripMenuItem("&View", null, new ToolStripItem[] {
-				new ToolStripMenuItem("&Hide Column(s)", null, delegate { HideColumns(); }, Keys.Control | Keys.Alt | Keys.H),
-				new ToolStripMenuItem("&Show All Columns", null, delegate { ShowAllColumns(); }, Keys.Control | Keys.Alt | Keys.S),
+				new ToolStripMenuItem("&Hide Column(s)", null, delegate { HideColumns(); }) { ShortcutKeys = Keys.Control | Keys.Alt | Keys.H },
+				new ToolStripMenuItem("&Show All Columns", null, delegate { ShowAllColumns(); }) { ShortcutKeys = Keys.Control | Keys.Alt | Keys.S },
 			}));
 		}
 
