@@ -92,6 +92,7 @@ namespace AddressBook
 			addCardButton.Click += newCardAction;
 			editButton.Click += editCardAction;
 			addGroupButton.Click += newGroupAction;
+			searchTextBox.TextChanged += delegate { namePane.Search(searchTextBox.Text); };
 			// The status line counts cards in the selected tag, so it is refreshed when the tag
 			// changes and when a card is added or changed.
 			model.SelectedTagChanged += (Tag a) => { UpdateStatus(); };

@@ -18,6 +18,7 @@ namespace AddressBook {
         public EventHandler deleteCardAction;
         public EventHandler nextCardAction;
         public EventHandler previousCardAction;
+        string searchText = "";
 
 		public NamePane() {
 		    HeaderName = "Name";
@@ -74,7 +75,7 @@ namespace AddressBook {
 
 			model.CardAdded += delegate(VCard card) {
 			    lock(this) {
-                    if (model.SelectedTag.Contains(card)) {
+                    if (model.SelectedTag.Contains(card) && Matches(card)) {
                         AddCard(card);
                     }
 			    }
@@ -86,7 +87,7 @@ namespace AddressBook {
                     // Iterates a snapshot of the group, so a change to the group during the loop
                     // can't break the enumeration.
                     foreach (VCard card in new ArrayList(group)) {
-                        AddCard(card);
+                        if (Matches(card)) AddCard(card);
                     }
                     // Selecting the first item raises ItemSelectionChanged, which pushes that card
                     // to the model.
@@ -118,7 +119,7 @@ namespace AddressBook {
 			    // the old one was.
 			    ListViewItem old = FindItemForTag(card);
 			    if (old != null) old.Remove();
-			    if (model.SelectedTag.Contains(card)) {
+			    if (model.SelectedTag.Contains(card) && Matches(card)) {
 			        var item = AddCard(card);
 			        item.Selected = (old != null && old.Selected);
 			    }
@@ -137,6 +138,26 @@ namespace AddressBook {
             menu.MenuItems.Add("Remove From Tag", removeFromGroupAction);
             menu.MenuItems.Add("Delete", deleteCardAction);
 		}
+
+        /// <summary>
+        /// Lists only the selected tag's cards whose listed name holds the text, ignoring case;
+        /// an empty text lists them all. The model's selected card stays as it is.
+        /// </summary>
+        public void Search(string text) {
+            searchText = text;
+            lock(this) {
+                ListView.Items.Clear();
+                foreach (VCard card in new ArrayList(model.SelectedTag)) {
+                    if (Matches(card)) AddCard(card);
+                }
+                var item = FindItemForTag(model.SelectedCard);
+                if (item != null) item.Selected = true;
+            }
+        }
+
+        bool Matches(VCard card) {
+            return (model.CardCache.GetFormattedName(card) ?? "").IndexOf(searchText, StringComparison.OrdinalIgnoreCase) >= 0;
+        }
 
         void ShiftSelection(Model model, int delta) {
             if (ListView.Items.Count == 0) return;

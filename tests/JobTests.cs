@@ -54,6 +54,21 @@ namespace AddressBook.Tests
             }
         }
 
+        [Fact]
+        public void TheSearchBoxNarrowsTheNamesListAndEmptyingItListsTheTag()
+        {
+            using (Ui ui = new Ui(John, Jane, "Ann Lee").Open())
+            {
+                TextBox search = ui.Get<TextBox>("searchTextBox");
+                search.Text = "OE";
+                Assert.Equal(new[] { "Jane Doe" }, Ui.Items(ui.Names));
+                ui.SelectTag("Friends");
+                Assert.Equal(new[] { "Jane Doe" }, Ui.Items(ui.Names));
+                search.Text = "";
+                Assert.Equal(new[] { "Jane Doe", "John Smith" }, Ui.Items(ui.Names));
+            }
+        }
+
         static object Shown(Ui ui, FieldDef field)
         {
             int index = CardEditor.Template.DefaultTemplate.Fields.IndexOf(field);
