@@ -83,12 +83,7 @@ namespace AddressBook {
 
 			model.SelectedTagChanged += delegate(Tag group) {
                 lock(this) {
-                    ListView.Items.Clear();
-                    // Iterates a snapshot of the group, so a change to the group during the loop
-                    // can't break the enumeration.
-                    foreach (VCard card in new ArrayList(group)) {
-                        if (Matches(card)) AddCard(card);
-                    }
+                    ListCards(group);
                     // Selecting the first item raises ItemSelectionChanged, which pushes that card
                     // to the model.
                     if (ListView.Items.Count > 0) ListView.Items[0].Selected = true;
@@ -146,12 +141,18 @@ namespace AddressBook {
         public void Search(string text) {
             searchText = text;
             lock(this) {
-                ListView.Items.Clear();
-                foreach (VCard card in new ArrayList(model.SelectedTag)) {
-                    if (Matches(card)) AddCard(card);
-                }
+                ListCards(model.SelectedTag);
                 var item = FindItemForTag(model.SelectedCard);
                 if (item != null) item.Selected = true;
+            }
+        }
+
+        void ListCards(Tag group) {
+            ListView.Items.Clear();
+            // Iterates a snapshot of the group, so a change to the group during the loop
+            // can't break the enumeration.
+            foreach (VCard card in new ArrayList(group)) {
+                if (Matches(card)) AddCard(card);
             }
         }
 
