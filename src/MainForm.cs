@@ -82,6 +82,7 @@ namespace AddressBook
 			viewTableViewAction = (a, b) => {
 				var tableEditor = new TableEditor.TableEditor(model);
 				tableEditor.ShowDialog();
+				tableEditor.Dispose();
 				groupPane.ReloadFromModel();
 				// Assigning the selected tag to itself raises SelectedTagChanged so the panes and
 				// status line refresh after the table view may have changed cards.

@@ -152,7 +152,10 @@ namespace AddressBook.Tests
                 ui.Pane.Editing = true;
                 Ui.OnModal(form =>
                 {
+                    PictureEditor.Canvas canvas = Ui.Get<PictureEditor.Canvas>(form, "canvas");
+                    canvas.ImageScale = 50;
                     ((PictureEditor.PictureEditorForm)form).Image = new Bitmap(300, 200);
+                    Assert.Equal(new PointF(canvas.Width / 2 - 150, canvas.Height / 2 - 100), canvas.ImageOffset);
                     ((Button)form.AcceptButton).PerformClick();
                 });
                 Ui.Call(Ui.Get<PictureBox>(ui.Pane, "photoBox"), "OnClick", EventArgs.Empty);
@@ -281,7 +284,7 @@ namespace AddressBook.Tests
             using (Ui ui = new Ui(John).Open())
             {
                 string drop = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vcf");
-                File.WriteAllText(drop, ui.Text("John Smith.vcf") + "\nBEGIN:VCARD\nN:Lee;Ann;;;\nFN:Ann Lee\nEND:VCARD\n");
+                File.WriteAllText(drop, ui.Text("John Smith.vcf") + "\nBEGIN:VCARD\nN:Lee;Ann;;;\nFN:Ann Lee\nEND:VCARD\n\n");
                 DataObject data = new DataObject(DataFormats.FileDrop, new[] { drop });
                 Ui.Call(ui.Names, "OnDragEnter", new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None));
                 Ui.Call(ui.Names, "OnDragDrop", new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
@@ -370,9 +373,9 @@ namespace AddressBook.Tests
                     Assert.Equal("John", grid.Rows[0].Cells["First"].Value);
 
                     grid.CurrentCell = grid.Rows[0].Cells["Yahoo"];
-                    Clipboard.SetText("y1\tm1\r\ny2\tm2", TextDataFormat.CommaSeparatedValue);
-                    Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.V));
-                    grid.CurrentCell = grid.Rows[1].Cells["Yahoo"];
+                    Paste(grid, "y1\tm1\r\ny2\tm2\r\n");
+                    Paste(grid, "z1\r\n");
+                    grid.CurrentCell = grid.Rows[1].Cells["MSN"];
                     Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Delete));
 
                     grid.CurrentCell = grid.Rows[0].Cells["First"];
@@ -385,11 +388,23 @@ namespace AddressBook.Tests
                 });
                 ui.Menu("&View", "&Table View");
 
-                Assert.Contains("X-YAHOO:y1", ui.Text("John Smith.vcf"));
+                Assert.Contains("X-YAHOO:z1", ui.Text("John Smith.vcf"));
                 Assert.Contains("X-MSN:m1", ui.Text("John Smith.vcf"));
-                Assert.Contains("X-MSN:m2", ui.Text("Jane Doe.vcf"));
-                Assert.DoesNotContain("X-YAHOO", ui.Text("Jane Doe.vcf"));
+                Assert.Contains("X-YAHOO:y2", ui.Text("Jane Doe.vcf"));
+                Assert.DoesNotContain("X-MSN", ui.Text("Jane Doe.vcf"));
             }
+        }
+
+        /// <summary>
+        /// As a spreadsheet copies: the cells as comma-separated values and as tab-separated text.
+        /// </summary>
+        static void Paste(DataGridView grid, string tabs)
+        {
+            DataObject data = new DataObject();
+            data.SetText(tabs.Replace('\t', ','), TextDataFormat.CommaSeparatedValue);
+            data.SetText(tabs);
+            Clipboard.SetDataObject(data);
+            Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.V));
         }
 
         [Fact]

@@ -77,6 +77,7 @@ namespace AddressBook.Tests
                 card.Tags = StringList.Parse("Work, Friends");
                 card.Save();
                 card.Photo = new Bitmap(300, 200);
+                Assert.Equal(new Size(300, 200), card.Photo.Size);
 
                 VCard read = new VCard(factory.GetSource("Ann Lee.vcf"));
                 read.Load();

@@ -187,7 +187,8 @@ namespace AddressBook.Models
 				{
 					RawVCard card = new RawVCard(targetDir.GetNewSource());
 					card.Load(reader);
-					list.Add(card);
+					// Blank lines after the last card give a card with no fields, which is not one.
+					if (card.fields.Count > 0) list.Add(card);
 				}
 			}
 			return list;

@@ -288,7 +288,7 @@ namespace AddressBook.Models
                     case USA:
                         switch (Lower(home.State))
                         {
-                            case "ha": return "hawaii";
+                            case "hi": return "hawaii";
                             case "ny": return "new york";
                             case "la": return "louisiana";
                             case "il": return "chicago";
@@ -323,7 +323,7 @@ namespace AddressBook.Models
                 MemoryStream stream = new MemoryStream();
                 value.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
                 card.Load();
-                card[PHOTO].Bytes = stream.GetBuffer();
+                values[PHOTO] = card[PHOTO].Bytes = stream.ToArray();
                 card.Save();
                 card.Unload();
             }

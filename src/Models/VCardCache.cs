@@ -70,9 +70,11 @@ namespace AddressBook.Models {
 				for (int i = 0; i < ImageList.Images.Count; i++) {					
 					ImageList.Draw(g, i * ImageList.ImageSize.Width, 0, i);
 				}
+				g.Dispose();
                 using(var stream = imageFile.Stream) {
                     finalImage.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
                 }
+				finalImage.Dispose();
 			} else {
 			    imageFile.Delete();
 			}

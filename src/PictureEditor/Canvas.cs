@@ -70,8 +70,8 @@ namespace AddressBook.PictureEditor {
 		}}
 
 		void Reset() {
-		    imageOffset = image == null ? new Point() : new Point(Center.X - image.Width/2, Center.Y - image.Height/2);
 			ImageScale = 100;
+		    imageOffset = image == null ? new Point() : new Point(Center.X - image.Width/2, Center.Y - image.Height/2);
 		}
 
         void Canvas_Resize(object sender, EventArgs e) {
@@ -103,7 +103,7 @@ namespace AddressBook.PictureEditor {
 		    if (image != null) {
 		        DrawImage(g, imageOffset);
 		    }
-		    g.DrawRectangle(new Pen(Color.Blue, 3), GetCroppingRectangle());
+		    using (var pen = new Pen(Color.Blue, 3)) g.DrawRectangle(pen, GetCroppingRectangle());
 		}
 
 		void DrawImage(Graphics g, PointF offset) {
@@ -121,6 +121,7 @@ namespace AddressBook.PictureEditor {
 			    var rectangle = GetCroppingRectangle();
 			    var where = rectangle.Location;
 				DrawImage(g, new PointF(imageOffset.X - where.X, imageOffset.Y - where.Y));
+				g.Dispose();
 				return result;
 			}
 			set {
@@ -135,10 +136,11 @@ namespace AddressBook.PictureEditor {
 	    }
 
         void HandleDragDrop(object sender, DragEventArgs e) {
-		    if (drag.Image != null) {
+		    var dropped = drag.Image;
+		    if (dropped != null) {
                 // The replaced image is disposed here. The setter then recentres the new one.
                 if (image != null) image.Dispose();
-                Image = drag.Image;
+                Image = dropped;
                 Invalidate();
             }
 		}

@@ -48,8 +48,7 @@ namespace AddressBook.PictureEditor {
 									return Image.FromFile(paths[0]);
 								},
 					delegate {
-									var stream = (MemoryStream) e.Data.GetData(DataFormats.Bitmap);
-									return Image.FromStream(stream);
+									return (Image) e.Data.GetData(DataFormats.Bitmap);
 								}	
 			};
 

@@ -12,10 +12,8 @@ namespace AddressBook.Resources {
         /// Returns an image embedded in a resource file.
         /// </summary>
         public static Image GetImage(string resourceName) {
-            // The stream is disposed after decoding, so the image is built from a stream that no
-            // longer exists; GDI+ may need the stream open for the image's lifetime.
-            using (Stream stream = GetStream(resourceName))
-                return Image.FromStream(stream);
+            // The stream stays open, as GDI+ needs it for the image's lifetime.
+            return Image.FromStream(GetStream(resourceName));
         }
 
         /// <summary>

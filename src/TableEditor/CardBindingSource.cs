@@ -72,6 +72,7 @@ namespace AddressBook.TableEditor {
                 Cursor.Current = Cursors.WaitCursor;
                 this.comparer = new PropertyComparer<TableFriendlyVCard>(property, sort);
                 ((List<TableFriendlyVCard>)this.DataSource).Sort(comparer);
+                OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
             } finally {
                 Cursor.Current = Cursors.Default;
             }

@@ -32,9 +32,12 @@ namespace AddressBook.TableEditor {
         /// columns beyond the grid are dropped. Plain text goes into the current cell only.
         /// </summary>
         private void DoPaste() {
+			if (CurrentCell == null) return;
 			if(Clipboard.ContainsText(TextDataFormat.CommaSeparatedValue)) {
-				// Line endings are normalised so a trailing CRLF splits the same way as LF.
-				string clipboard = Clipboard.GetText(TextDataFormat.CommaSeparatedValue).Replace("\r\n", "\n");
+				// A spreadsheet also hands over its cells as text with tabs between columns, which
+				// is split here. Line endings are normalised and the line break that ends the last
+				// row is dropped, so it fills no cell of the next row.
+				string clipboard = Clipboard.GetText().Replace("\r\n", "\n").TrimEnd('\n');
 				int y = CurrentCellAddress.Y;
                 int x = CurrentCellAddress.X;
                 foreach(string row in clipboard.Split('\n')) {
