@@ -152,9 +152,9 @@ namespace AddressBook
 			                                     	new ToolStripMenuItem("&Table View", null, viewTableViewAction) { ShortcutKeys = Keys.Control | Keys.T },
 			                                     }),
 			                             	new ToolStripMenuItem("&Card", null, new ToolStripItem[] {
-			                                     	new ToolStripMenuItem("&Next Card", null, namePane.nextCardAction) { ShortcutKeys = Keys.Control | Keys.RButton | Keys.MButton | Keys.LButton | Keys.Space },
-			                                     	new ToolStripMenuItem("&Previous Card", null, namePane.previousCardAction) { ShortcutKeys = Keys.Control | Keys.MButton | Keys.LButton | Keys.Space },
-			                                     	new ToolStripMenuItem("&Delete Card", null, namePane.deleteCardAction) { ShortcutKeys = Keys.Shift | Keys.RButton | Keys.MButton | Keys.Space | Keys.Back },
+			                                     	new ToolStripMenuItem("&Next Card", null, namePane.nextCardAction) { ShortcutKeys = Keys.Control | Keys.Right },
+			                                     	new ToolStripMenuItem("&Previous Card", null, namePane.previousCardAction) { ShortcutKeys = Keys.Control | Keys.Left },
+			                                     	new ToolStripMenuItem("&Delete Card", null, namePane.deleteCardAction) { ShortcutKeys = Keys.Shift | Keys.Delete },
 			                                     	new ToolStripMenuItem("Remove &From Tag", null, namePane.removeFromGroupAction),
 			                                     }),
 			                             	new ToolStripMenuItem("&Help", null, new ToolStripItem[]{
