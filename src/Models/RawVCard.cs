@@ -100,9 +100,9 @@ namespace AddressBook.Models
 		{
 			if (fields.Count == 0)
 			{
-				using (TextReader writer = source.Reader)
+				using (TextReader reader = source.Reader)
 				{
-					Load(writer);
+					Load(reader);
 				}
 			}
 		}
@@ -430,7 +430,7 @@ namespace AddressBook.Models
 					StringBuilder builder = new StringBuilder(System.Convert.ToBase64String(value));
 					// The loop adds 3 to the length at every step; e.g. inserts go at 0, 79, 158,
 					// so each line holds 76 base64 characters after its "\n  " prefix.
-					for (int i = 0; i < builder.Length; i += (79))
+					for (int i = 0; i < builder.Length; i += 79)
 					{
 						builder.Insert(i, "\n  ");
 					}
