@@ -87,16 +87,16 @@ namespace AddressBook
 
         private void AddGroup(Tag tag)
         {
-            Images Images;
+            Images image;
             if (tag.IsComputedTag)
             {
-                Images = Images.All;
+                image = Images.All;
             }
             else
             {
-                Images = Images.Default;
+                image = Images.Default;
             }
-            ListViewItem item = ListView.Items.Add(tag.Name, (int)Images);
+            ListViewItem item = ListView.Items.Add(tag.Name, (int)image);
             item.Tag = tag;
         }
 
