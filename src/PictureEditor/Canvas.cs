@@ -16,7 +16,7 @@ namespace AddressBook.PictureEditor {
 		int imageScale = 100;
 	    Point dragPoint = Point.Empty;
 
-		private static readonly Brush whiter = new SolidBrush(Color.FromArgb(255, 255, 255, 255));
+		private static readonly Brush white = new SolidBrush(Color.White);
 		/// <summary>
 		/// Required designer variable.
 		/// </summary>
@@ -99,7 +99,7 @@ namespace AddressBook.PictureEditor {
 
         void Canvas_Paint(object sender, PaintEventArgs e) {
 			var g = e.Graphics;
-            g.FillRectangle(whiter, 0, 0, Size.Width, Size.Height);
+            g.FillRectangle(white, 0, 0, Size.Width, Size.Height);
 		    if (image != null) {
 		        DrawImage(g, imageOffset);
 		    }
@@ -131,8 +131,7 @@ namespace AddressBook.PictureEditor {
 		}
 
 	    Rectangle GetCroppingRectangle() {
-	        // 64 is half of SIZE, which centres the square.
-	        return new Rectangle(Center.X - 64, Center.Y - 64, SIZE, SIZE);
+	        return new Rectangle(Center.X - SIZE/2, Center.Y - SIZE/2, SIZE, SIZE);
 	    }
 
         void HandleDragDrop(object sender, DragEventArgs e) {
