@@ -46,7 +46,7 @@ namespace AddressBook
         {
             if ((e.AllowedEffect & DragDropEffects.Copy) == DragDropEffects.Copy)
             {
-                string[] names = (string[]) e.Data.GetData("FileDrop");
+                string[] names = (string[]) e.Data.GetData(DataFormats.FileDrop);
                 if (names != null)
                 {
                     if (names.Length == 1)
