@@ -195,8 +195,8 @@ namespace AddressBook.TableEditor {
         /// Every read goes through Card, so the card is loaded before any address part is used.
         /// </summary>
         private Address HomeAddress {
-            get { return (Address)Card.GetValue(AddressBook.Models.VCard.HOME_ADDRESS); }
-            set { Card.SetValue(AddressBook.Models.VCard.HOME_ADDRESS, value); }
+            get { return (Address)Card.GetValue(VCard.HOME_ADDRESS); }
+            set { Card.SetValue(VCard.HOME_ADDRESS, value); }
         }
 
         private Address WorkAddress {
