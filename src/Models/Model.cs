@@ -84,7 +84,7 @@ namespace AddressBook.Models
         {
             while (tag.Count > 0)
             {
-                VCard card = (VCard)tag[0];
+                VCard card = tag[0];
                 card.Load();
                 card.Tags = card.Tags.Remove(tag);
                 Save(card);
