@@ -64,9 +64,9 @@ namespace AddressBook.Models
 			if(this == obj) {
 				return true;
 			} else {
-				StringList gl = obj as StringList;
+				StringList other = obj as StringList;
 				// Equality compares the normalized text, so "b,a" and "a,b" are equal.
-				return gl != null && value == gl.value;
+				return other != null && value == other.value;
 			}
 		}
 		
